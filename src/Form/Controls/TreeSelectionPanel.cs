@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+
+namespace MidiPlayer {
+    public enum EncoderMode {
+        Wav,
+        Mp3,
+        Ogg
+    }
+}
