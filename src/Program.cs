@@ -21,7 +21,6 @@ namespace midiplayer
             ミューテックス = new Mutex (true, "{803D4A79-D892-4B91-B5E7-24D8E7E2D4C1}");
             if (ミューテックス.WaitOne(TimeSpan.Zero, true))
             {
-                Application.SetHighDpiMode (HighDpiMode.SystemAware);
                 Application.EnableVisualStyles ();
                 Application.SetCompatibleTextRenderingDefault (false);
                 Encoding.RegisterProvider (CodePagesEncodingProvider.Instance);

@@ -536,9 +536,9 @@ namespace midiplayer
                             // 見つけたチャンネル番号をチャンネル有効トラック辞書に登録する
                             channel = message.MidiChannel;
                             // チャンネル有効トラック辞書に登録する
-                            チャンネル有効トラック辞書.TryAdd(channel, トラックカウンタ);
+                            if (!チャンネル有効トラック辞書.ContainsKey(channel)) チャンネル有効トラック辞書.Add(channel, トラックカウンタ);
                             // チャンネルトラック辞書に登録する
-                            チャンネルトラック辞書.TryAdd(channel, コントロールidx);
+                            if (!チャンネルトラック辞書.ContainsKey(channel)) チャンネルトラック辞書.Add(channel, コントロールidx);
                             //ベロシティ0でないノートがある場合、有効トラック
                             ノートあり = true;
                             break;
@@ -1759,7 +1759,7 @@ namespace midiplayer
                             new System.Security.Principal.SecurityIdentifier(
                                 System.Security.Principal.WellKnownSidType.WorldSid, null),
                                 PipeAccessRights.ReadWrite, System.Security.AccessControl.AccessControlType.Allow));
-                        using NamedPipeServerStream pipeServer = NamedPipeServerStreamAcl.Create(
+                        using NamedPipeServerStream pipeServer = new NamedPipeServerStream(
                             パイプ名,
                             PipeDirection.InOut, 1,
                             PipeTransmissionMode.Message,
@@ -1779,7 +1779,7 @@ namespace midiplayer
                             {
                                 break;
                             }
-                            string[] args = 受信.Split(";;;");
+                            string[] args = 受信.Split(new[] { ";;;" }, StringSplitOptions.None);
 
                             if (form1 != null)
                             {
@@ -1834,7 +1834,7 @@ namespace midiplayer
                         {
                             outStr += 引数[i] + ";;;";
                         }
-                        string outStr2 = outStr[0..^3];
+                        string outStr2 = outStr.Substring(0, outStr.Length - 3);
                         outStr = outStr2;
                         pipeStream.WriteString(outStr);
                     }
