@@ -540,7 +540,7 @@ namespace MidiPlayer.Forms
 
         private void RepeatTrackToggle_CheckedChanged(object sender, EventArgs e)
         {
-            Player.RepeatMode = RepeatTrackToggle.Checked ? PlayerRepeat.RepeatSingle : PlayerRepeat.RepeatNone;
+            Player.RepeatMode = RepeatTrackToggle.Checked ? PlayerRepeat.Track : PlayerRepeat.Disabled;
         }
     }
 }
