@@ -76,12 +76,15 @@ internal static class TestSupport
                 foreach (var dialog in Application.OpenForms.Cast<Form>().Except(before).Where(f => f.Visible && f.Modal).ToList())
                 {
                     before.Add(dialog);
-                    texts.Add(string.Join(" ", new[] { dialog.Text }
+                    texts.Add(string.Join(" ", new[] { dialog.GetType().Name, dialog.Text }
                         .Concat(dialog.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(dialog)))
                         .Concat(dialog.Controls.Cast<Control>().Select(c => c.Text))));
                     var target = dialog.Controls.OfType<Button>().FirstOrDefault(b => b.Text == button);
-                    if (target != null) target.PerformClick();
-                    else dialog.Close();
+                    dialog.BeginInvoke(new Action(() =>
+                    {
+                        if (target != null) target.PerformClick();
+                        else dialog.Close();
+                    }));
                 }
             };
             timer.Start();
