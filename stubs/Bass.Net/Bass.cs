@@ -87,9 +87,16 @@ namespace Un4seen.Bass
             }
         }
 
+        /// <summary>Finds a channel; a playing one that has reached its end is STOPPED, as BASS stops it there.</summary>
         internal static Channel Get(int handle)
         {
-            lock (Channels) return Channels.TryGetValue(handle, out var channel) ? channel : null;
+            Channel channel;
+            lock (Channels) Channels.TryGetValue(handle, out channel);
+            if (channel != null)
+                lock (channel)
+                    if (channel.State == BASSActive.BASS_ACTIVE_PLAYING && channel.Position >= channel.Length)
+                        channel.SetState(BASSActive.BASS_ACTIVE_STOPPED);
+            return channel;
         }
 
         public static bool BASS_Init(int device, int freq, BASSInit flags, IntPtr win) => true;
@@ -157,17 +164,7 @@ namespace Un4seen.Bass
         }
 
         /// <summary>PLAYING while the clock runs and the end is not reached, then STOPPED.</summary>
-        public static BASSActive BASS_ChannelIsActive(int handle)
-        {
-            var channel = Get(handle);
-            if (channel == null) return BASSActive.BASS_ACTIVE_STOPPED;
-            lock (channel)
-            {
-                if (channel.State == BASSActive.BASS_ACTIVE_PLAYING && channel.Position >= channel.Length)
-                    channel.SetState(BASSActive.BASS_ACTIVE_STOPPED);
-                return channel.State;
-            }
-        }
+        public static BASSActive BASS_ChannelIsActive(int handle) => Get(handle)?.State ?? BASSActive.BASS_ACTIVE_STOPPED;
 
         public static bool BASS_ChannelGetAttribute(int handle, BASSAttribute attrib, ref float value)
         {

@@ -213,9 +213,10 @@ public class PlayerTests : IDisposable
         Assert.True(WaitFor(() => Control<Button>("PlayPauseToggleButton").Text == "Play"));
 
         Control<CheckBox>("RepeatTrackToggle").Checked = true;
-        Player.Play();
         Player.Position = TimeSpan.FromMilliseconds(1800);
+        Player.Play();
         Assert.True(WaitFor(() => Player.Position < TimeSpan.FromMilliseconds(1000) && Player.IsPlaying));
+        Assert.True(WaitFor(() => Control<Button>("PlayPauseToggleButton").Text == "Pause" && Window.Text == "song.mid - Midi Player"));
     }
 
     [Fact]
