@@ -53,7 +53,7 @@ namespace MidiPlayer.Forms {
 
             midiTreeSelection.AddButton("OpenInExplorer", "Open in Explorer", IconPauseButtonNormal, p => {
                 if (p.SelectedItem != null && (File.Exists(p.SelectedItem.Name) || Directory.Exists(p.SelectedItem.Name)))
-                    Process.Start("explorer.exe", "/select, " + p.SelectedItem.Name);
+                    Process.Start("explorer.exe", "/select, \"" + p.SelectedItem.Name + "\"");
             }, false);
 
             for (int i = 0; i < 10; ++i)
@@ -75,7 +75,7 @@ namespace MidiPlayer.Forms {
 
             sf2TreeSelection.AddButton("OpenInExplorer", "Open in Explorer", IconStopButtonHover, p => {
                 if (p.SelectedItem != null && (File.Exists(p.SelectedItem.Name) || Directory.Exists(p.SelectedItem.Name)))
-                    Process.Start("explorer.exe", "/select, " + p.SelectedItem.Name);
+                    Process.Start("explorer.exe", "/select, \"" + p.SelectedItem.Name + "\"");
             }, false);
 
             for (int i = 0; i < 10; ++i)

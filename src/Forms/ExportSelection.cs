@@ -20,6 +20,12 @@ namespace MidiPlayer.Forms
             "Encode as WAV",
         };
 
+        protected override void Dispose(bool disposing)
+        {
+            IconArrowRight?.Dispose();
+            base.Dispose(disposing);
+        }
+
         public ExportSelection(EncoderSettings settings)
         {
             this.Settings = settings ?? throw new ArgumentNullException(nameof(settings));

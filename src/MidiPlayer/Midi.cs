@@ -79,7 +79,7 @@ namespace MidiPlayer
         public bool Effects
         {
             get { return ((Bass.BASS_ChannelFlags((int)StreamPointer, BASSFlag.BASS_DEFAULT, BASSFlag.BASS_DEFAULT) & BASSFlag.BASS_MIDI_NOFX) == 0); }
-            set { Bass.BASS_ChannelFlags((int)StreamPointer, (value ? BASSFlag.BASS_DEFAULT : BASSFlag.BASS_MIDI_NOFX), BASSFlag.BASS_MIDI_NOFX); }
+            set { if (StreamPointer != null) Bass.BASS_ChannelFlags((int)StreamPointer, (value ? BASSFlag.BASS_DEFAULT : BASSFlag.BASS_MIDI_NOFX), BASSFlag.BASS_MIDI_NOFX); }
         }
 
         public bool IsPlaying
@@ -95,7 +95,8 @@ namespace MidiPlayer
             FileInfo = new FileInfo(filename);
             Path = System.IO.Path.GetFullPath(filename);
 
-            StreamPointer = (BassMidi.BASS_MIDI_StreamCreateFile(FileInfo.FullName, 0L, FileInfo.Length, BASSFlag.BASS_DEFAULT, 44100));
+            var stream = BassMidi.BASS_MIDI_StreamCreateFile(FileInfo.FullName, 0L, FileInfo.Length, BASSFlag.BASS_DEFAULT, 44100);
+            if (stream != 0) StreamPointer = stream;
             OriginalFrequency = 44100f;
         }
 
@@ -120,6 +121,7 @@ namespace MidiPlayer
 
         public void Export(string filename, EncoderMode mode = EncoderMode.Wav)
         {
+            if (StreamPointer == null) throw new EncoderException("The midi could not be loaded.");
             var flags = Bass.BASS_ChannelFlags((int)StreamPointer, BASSFlag.BASS_DEFAULT, BASSFlag.BASS_DEFAULT);
             var newStream = BassMidi.BASS_MIDI_StreamCreateFile(FileInfo.FullName, 0L, FileInfo.Length, flags | BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_SAMPLE_FLOAT, (int)Frequency);
             var sfonts = BassMidi.BASS_MIDI_StreamGetFonts((int)StreamPointer);
@@ -132,7 +134,7 @@ namespace MidiPlayer
                     encoder = new EncoderWAV(newStream);
                     break;
                 case EncoderMode.Mp3:
-                    if (!File.Exists("lame.exe")) throw new EncoderException("lame.exe is required for exporting as MP3.");
+                    if (!File.Exists("lame.exe")) { Bass.BASS_StreamFree(newStream); throw new EncoderException("lame.exe is required for exporting as MP3."); }
                     encoder = new EncoderLAME(newStream)
                     {
                         LAME_UseVBR = true,
@@ -140,7 +142,7 @@ namespace MidiPlayer
                     };
                     break;
                 case EncoderMode.Ogg:
-                    if (!File.Exists("oggenc2.exe")) throw new EncoderException("oggenc2.exe is required for exporting as OGG.");
+                    if (!File.Exists("oggenc2.exe")) { Bass.BASS_StreamFree(newStream); throw new EncoderException("oggenc2.exe is required for exporting as OGG."); }
                     encoder = new EncoderOGG(newStream)
                     {
                         OGG_UseQualityMode = true,
@@ -149,7 +151,7 @@ namespace MidiPlayer
                     break;
             }
 
-            if (encoder == null) throw new EncoderException("No valid encoder was found.");
+            if (encoder == null) { Bass.BASS_StreamFree(newStream); throw new EncoderException("No valid encoder was found."); }
 
             encoder.InputFile = null;
             encoder.OutputFile = filename;
@@ -161,6 +163,7 @@ namespace MidiPlayer
 
         public void SetSoundFonts(SoundFont[] sf)
         {
+            if (StreamPointer == null) return;
             BASS_MIDI_FONT[] fonts = new BASS_MIDI_FONT[sf.Length];
             for (var i = 0; i < fonts.Length; i++) fonts[i] = sf[i].ToFont();
             

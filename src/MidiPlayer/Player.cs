@@ -151,6 +151,12 @@ namespace MidiPlayer
                                 Position = TimeSpan.Zero;
                                 Play();
                             }
+                            else if (RepeatMode == PlayerRepeat.Playlist)
+                            {
+                                var next = Playlist[(Playlist.IndexOf(Current) + 1) % Playlist.Count];
+                                next.Position = TimeSpan.Zero;
+                                Play(next);
+                            }
                         }
                     }
                 }
@@ -229,7 +235,7 @@ namespace MidiPlayer
 
         public static void SetDevice(int device = BASS_DEVICE, int freq = BASS_FREQUENCY)
         {
-            Bass.BASS_Init(BASS_DEVICE, BASS_FREQUENCY, BASS_FLAGS, IntPtr.Zero);
+            Bass.BASS_Init(device, freq, BASS_FLAGS, IntPtr.Zero);
         }
 
         private static void ApplySoundFonts()
@@ -243,7 +249,7 @@ namespace MidiPlayer
 
             if ((midi != null) && (Playlist.Contains(midi))) SetCurrent(midi);
             else if (Current == null) SetCurrent(Playlist.Count < 1 ? null : Playlist[0]);
-            if (Current.IsPlaying) return (false);
+            if ((!Current.IsAlive) || (Current.IsPlaying)) return (false);
 
             if (FrequencyValue == -1f) FrequencyValue = Current.Frequency;
             else Current.Frequency = FrequencyValue;
@@ -302,6 +308,7 @@ namespace MidiPlayer
 
             if (Current == midi)
             {
+                Stop();
                 if (Playlist.Count > 0) SetCurrent(Playlist[0]);
                 else ClearMidis();
             }

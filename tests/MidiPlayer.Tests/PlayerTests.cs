@@ -117,6 +117,7 @@ public class PlayerTests : IDisposable
     {
         var tree = Tree(MidiPanel);
         Assert.Equal(new[] { "more", "song" }, Texts(tree.Nodes));
+        PressKey(MidiPanel, Keys.Return);
 
         tree.Nodes[0].Expand();
         Assert.Equal(new[] { "inner" }, Texts(tree.Nodes[0].Nodes));
@@ -141,6 +142,13 @@ public class PlayerTests : IDisposable
         Assert.True(Player.IsPlaying);
         Assert.Equal("song.mid - Midi Player", Window.Text);
         Assert.Equal(2000, Control<TrackBar>("TrackProgressBar").Maximum);
+
+        string broken = Path.Combine(Folder, "broken.mid");
+        File.WriteAllText(broken, "not midi");
+        Window.SetMidi(broken);
+        Assert.Equal("Play", Control<Button>("PlayPauseToggleButton").Text);
+        Assert.Equal("Midi Player", Window.Text);
+        Assert.Throws<EncoderException>(() => Player.Current.Export(Path.Combine(Folder, "broken.wav")));
     }
 
     [Fact]
@@ -217,6 +225,12 @@ public class PlayerTests : IDisposable
         Player.Play();
         Assert.True(WaitFor(() => Player.Position < TimeSpan.FromMilliseconds(1000) && Player.IsPlaying));
         Assert.True(WaitFor(() => Control<Button>("PlayPauseToggleButton").Text == "Pause" && Window.Text == "song.mid - Midi Player"));
+
+        var next = new Midi(WriteMidi("midis/more/inner.mid"));
+        Player.AddMidi(next);
+        Player.RepeatMode = PlayerRepeat.Playlist;
+        Player.Position = TimeSpan.FromMilliseconds(1800);
+        Assert.True(WaitFor(() => Player.Current == next && Player.IsPlaying));
     }
 
     [Fact]
@@ -273,5 +287,9 @@ public class PlayerTests : IDisposable
         var soundFont = Player.SoundFonts.Single();
         Assert.Equal(new object[] { SoundFontPath, 0, -1 }, new object[] { soundFont.Path, soundFont.Bank, soundFont.Preset });
         Assert.Contains("Midis = " + MidiFolder, File.ReadAllText(Program.Config.Name));
+
+        string edited = Path.Combine(Folder, "edited.ini");
+        File.WriteAllText(edited, "[Player]\nVolume = loud\n");
+        Assert.Equal(0, new Index.Configuration.IndexConfig(edited).Get<int>("Player", "Volume"));
     }
 }

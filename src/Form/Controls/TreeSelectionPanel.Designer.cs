@@ -154,6 +154,7 @@ namespace MidiPlayer.Forms.Controls {
         private void ReloadNode(TreeNode node) {
             node.Nodes.Clear();
             var children = AllItems.Find(i => i.Name == node.Name).Children;
+            AllItems.RemoveAll(i => i.Parent?.Name == node.Name);
             AllItems.AddRange(children);
             foreach(var child in children) {
                 node.Nodes.Add(CreateNode(child));
@@ -191,7 +192,7 @@ namespace MidiPlayer.Forms.Controls {
 
             // Perform the main action to the selected node.
             if(e.KeyCode == Keys.Return && e.Modifiers == Keys.None) {
-                if(SelectedItem.HasChildren) {
+                if(SelectedItem?.HasChildren == true) {
                     if(TreeSelection.SelectedNode.IsExpanded)
                         TreeSelection.SelectedNode.Collapse();
                     else TreeSelection.SelectedNode.Expand();
@@ -210,6 +211,8 @@ namespace MidiPlayer.Forms.Controls {
         protected override void Dispose(bool disposing) {
             if(disposing && components != null)
                 components.Dispose();
+            if(disposing)
+                ButtonToolTip.Dispose();
             base.Dispose(disposing);
         }
 

@@ -38,7 +38,7 @@ namespace Index.Configuration
 
 		public void Remove(string section, string key)
 		{
-			if (Collection[section].Count < 2) Remove(section);
+			if ((Collection[section].Count < 2) && (Collection[section].ContainsKey(key))) Remove(section);
 			else Collection[section].Remove(key);
 		}
 
@@ -63,6 +63,7 @@ namespace Index.Configuration
 				default:
 					try { value = Convert.ChangeType(Collection[section][key], type); }
 					catch (InvalidCastException) { value = default(T); }
+					catch (FormatException) { value = default(T); }
 					break;
 			}
 			
@@ -167,6 +168,8 @@ namespace Index.Configuration
 					value = entry[1].Trim();
 					if ((key.Length > 0) && (value.Length > 0)) 
 					{
+						if (!config.ContainsKey(section))
+							config.Add(section, new Dictionary<string, string>());
 						/* REPLACE VALUE IF IT ALREADY EXISTS */
 						if (config[section].ContainsKey(key))
 							config[section][key] = value;
