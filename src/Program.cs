@@ -30,7 +30,8 @@ namespace midiplayer
                 {
                     アプリアイコン = System.Drawing.Icon.ExtractAssociatedIcon (exePath);
                 }
-                Application.Run (new Form1 (引数list));
+                Form1 form1 = new (引数list);
+                if (!form1.IsDisposed) Application.Run (form1);
                 起動中 = false;
                 ミューテックス.ReleaseMutex ();
             }

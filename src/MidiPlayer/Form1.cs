@@ -16,7 +16,7 @@ namespace midiplayer
         private Sequence? シーケンス = null;
         private List<PianoControl> ピアノlist = [];
 
-        private OutputDevice? デバイス = new(0);
+        private OutputDevice? デバイス = OutputDeviceBase.DeviceCount == 0 ? null : new(0);
         private readonly Sequencer シーケンサ = new();
         private bool 再生準備中 = false;
         private bool シーク中 = false;
@@ -249,6 +249,7 @@ namespace midiplayer
                 {
                     MessageBox.Show("MIDI出力デバイスが無効です。", "アプリ名", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     Close();
+                    return;
                 }
 
                 Text = Program.アプリ名;
@@ -474,14 +475,13 @@ namespace midiplayer
                 //---------------------
                 //ここから実際の再生準備
                 //---------------------
+                //Sequenceオブジェクトのインスタンス化
+                //（ここで例外が発生するのでtry～catchする）
+                シーケンス = new Sequence(準備対象フルパス);
                 //フルパス更新
                 フルパス = 準備対象フルパス;
                 //フォームタイトルにファイル名を表示する
                 Text = Path.GetFileNameWithoutExtension(フルパス);
-
-                //Sequenceオブジェクトのインスタンス化
-                //（ここで例外が発生するのでtry～catchする）
-                シーケンス = new Sequence(フルパス);
                 //シークbarの最大値の設定
                 シークbar.Maximum = シーケンス.GetLength();
 
@@ -624,7 +624,7 @@ namespace midiplayer
                             {
                                 for (int i = 0; i < 音量楽器情報list.Length; i++)
                                 {
-                                    if (音量楽器情報list[i].有効トラック && ((TrackBar)sender).Value == 0)
+                                    if (音量楽器情報list[i].有効トラック && ((TrackBar)sender).Value == 0 && (int)((TrackBar)sender).Tag == i)
                                     {
                                         for (int j = 21; j <= 108; j++)
                                         {
@@ -1089,6 +1089,8 @@ namespace midiplayer
                     }
                     平均音量bar.Value = 平均音量を取得();
                     直前の平均音量 = 平均音量bar.Value;
+                    //初期化した音量を送る
+                    全トラック音量楽器変更();
                     //フラグをOFFにしてボタンをDisabledにする。
                     音量変更あり = false;
                     音量初期化button.Enabled = false;
@@ -1509,7 +1511,12 @@ namespace midiplayer
                     }
                 }
             }
-            catch { }
+            catch
+            {
+                MessageBox.Show("iniファイルを読み込めませんでした。\r\n初期設定で起動します。", Program.アプリ名, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Iniファイルに書き込む変数の初期化();
+                保存音量楽器情報list = [];
+            }
             finally
             {
                 ストリームリーダ?.Close();

@@ -171,6 +171,7 @@ public class Form1Tests : IDisposable
 
         reset.PerformClick();
         Assert.Equal(new[] { 100, 80 }, VolumeBars.Select(b => b.Value));
+        Assert.Contains("Controller 0 7 100", Output.ToString());
         Assert.Equal(90, Control<TrackBar>("平均音量bar").Value);
         Assert.False(reset.Enabled);
     }
