@@ -1,0 +1,7 @@
+namespace MidiPlayer {
+    public enum EncoderMode {
+        Wav,
+        Mp3,
+        Ogg
+    }
+}
