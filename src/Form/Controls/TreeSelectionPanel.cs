@@ -67,7 +67,6 @@ namespace MidiPlayer.Forms.Controls {
             return node;
         }
 
-        public delegate T Func<T>();
         public Func<IEnumerable<ITreeSelectionItem>> GetRootItems { get; set; }
 
         /// <summary>
