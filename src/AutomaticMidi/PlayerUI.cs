@@ -8,7 +8,6 @@ using System.Drawing;
 
 using MidiPlayer.Resources;
 using MidiPlayer.Forms.Controls;
-using MidiPlayer.Forms;
 
 namespace MidiPlayer.Forms
 {
@@ -26,29 +25,29 @@ namespace MidiPlayer.Forms
             StopButton.Image = IconStopNormal;
             Player_OnCurrentChange(Player.Current);
 
-            TreeSelectionPanel panel1 = new TreeSelectionPanel(() => FileTreeSelectionItem.FromPath(Directories.Midis, "*.mid"));
-            panel1.Dock = DockStyle.Fill;
-            panel1.AddButton("OpenFile", "Open Midi", IconOpenMidi, (p) =>
+            TreeSelectionPanel midiPanel = new TreeSelectionPanel(() => FileTreeSelectionItem.FromPath(Directories.Midis, "*.mid"));
+            midiPanel.Dock = DockStyle.Fill;
+            midiPanel.AddButton("OpenFile", "Open Midi", IconOpenMidi, (p) =>
             {
                 if (p.SelectedItem != null && File.Exists(p.SelectedItem.Name))
                     SetMidi(p.SelectedItem.Name);
             }, false);
-            panel1.AddButton("BrowseButton", "Browse to Folder", IconBrowseToFolder, (p) =>
+            midiPanel.AddButton("BrowseButton", "Browse to Folder", IconBrowseToFolder, (p) =>
                 {
-                    using (FolderBrowserDialog ofd = new FolderBrowserDialog() { ShowNewFolderButton = false })
+                    using (FolderBrowserDialog dialog = new FolderBrowserDialog() { ShowNewFolderButton = false })
                     {
-                        if (ofd.ShowDialog() != DialogResult.OK)
+                        if (dialog.ShowDialog() != DialogResult.OK)
                             return;
                         p.GetRootItems = () =>
                         {
-                            string path = ofd.SelectedPath;
+                            string path = dialog.SelectedPath;
                             Directories.Midis = path;
                             return FileTreeSelectionItem.FromPath(path, "*.mid");
                         };
                         p.Refresh();
                     }
                 }, false);
-            panel1.AddButton("OpenInExplorer", "Open in Explorer", IconOpenInExplorer, (p) =>
+            midiPanel.AddButton("OpenInExplorer", "Open in Explorer", IconOpenInExplorer, (p) =>
             {
                 if (p.SelectedItem != null)
                 {
@@ -56,40 +55,40 @@ namespace MidiPlayer.Forms
                         Process.Start("explorer.exe", "/select, \"" + p.SelectedItem.Name + "\"");
                 }
             }, false);
-            panel1.AddButton("Refresh", "Refresh", IconRefresh, (p) => 
+            midiPanel.AddButton("Refresh", "Refresh", IconRefresh, (p) => 
             {
                 if (ModifierKeys == Keys.Shift)
                 {
-                    MessageBox.Show("You can now just CTRL+C, or right click, an item in the list to copy the full path to your clipboard, instead of using this dumb key combo.", "Midi Player");
+                    MessageBox.Show("You can now just CTRL+C, or right click, an item in the list to copy the full path to your clipboard, instead of using this dumb key combo.", General.TITLE);
                     return;
                 }
                 p.Refresh();
             }, false);
-            SelectionPanelContainer.Panel1.Controls.Add(panel1);
+            SelectionPanelContainer.Panel1.Controls.Add(midiPanel);
 
-            TreeSelectionPanel panel2 = new TreeSelectionPanel(() => FileTreeSelectionItem.FromPath(Directories.SoundFonts, "*.sf2"));
-            panel2.Dock = DockStyle.Fill;
-            panel2.AddButton("OpenFile", "Open Soundfont", IconOpenSoundfont, (p) =>
+            TreeSelectionPanel soundFontPanel = new TreeSelectionPanel(() => FileTreeSelectionItem.FromPath(Directories.SoundFonts, "*.sf2"));
+            soundFontPanel.Dock = DockStyle.Fill;
+            soundFontPanel.AddButton("OpenFile", "Open Soundfont", IconOpenSoundfont, (p) =>
             {
                 if (p.SelectedItem != null && File.Exists(p.SelectedItem.Name))
                     SetSoundFont(p.SelectedItem.Name);
             }, false);
-            panel2.AddButton("BrowseButton", "Browse to Folder", IconBrowseToFolder, (p) =>
+            soundFontPanel.AddButton("BrowseButton", "Browse to Folder", IconBrowseToFolder, (p) =>
             {
-                using (FolderBrowserDialog ofd = new FolderBrowserDialog() { ShowNewFolderButton = false })
+                using (FolderBrowserDialog dialog = new FolderBrowserDialog() { ShowNewFolderButton = false })
                 {
-                    if (ofd.ShowDialog() != DialogResult.OK)
+                    if (dialog.ShowDialog() != DialogResult.OK)
                         return;
                     p.GetRootItems = () =>
                     {
-                        string path = ofd.SelectedPath;
+                        string path = dialog.SelectedPath;
                         Directories.SoundFonts = path;
                         return FileTreeSelectionItem.FromPath(path, "*.sf2");
                     };
                     p.Refresh();
                 }
             }, false);
-            panel2.AddButton("OpenInExplorer", "Open in Explorer", IconOpenInExplorer, (p) =>
+            soundFontPanel.AddButton("OpenInExplorer", "Open in Explorer", IconOpenInExplorer, (p) =>
             {
                 if (p.SelectedItem != null)
                 {
@@ -97,16 +96,16 @@ namespace MidiPlayer.Forms
                         Process.Start("explorer.exe", "/select, \"" + p.SelectedItem.Name + "\"");
                 }
             }, false);
-            panel2.AddButton("Refresh", "Refresh", IconRefresh, (p) =>
+            soundFontPanel.AddButton("Refresh", "Refresh", IconRefresh, (p) =>
             {
                 if (ModifierKeys == Keys.Shift)
                 {
-                    MessageBox.Show("You can now just CTRL+C, or right click, an item in the list to copy the full path to your clipboard, instead of using this dumb key combo.", "Midi Player");
+                    MessageBox.Show("You can now just CTRL+C, or right click, an item in the list to copy the full path to your clipboard, instead of using this dumb key combo.", General.TITLE);
                     return;
                 }
                 p.Refresh();
             }, false);
-            SelectionPanelContainer.Panel2.Controls.Add(panel2);
+            SelectionPanelContainer.Panel2.Controls.Add(soundFontPanel);
         }
 
         private void PlayerUI_Load(object sender, EventArgs e)
@@ -157,7 +156,7 @@ namespace MidiPlayer.Forms
                     sb.Append(value);
                     sb.Append(" - ");
                 }
-                sb.Append("Midi Player");
+                sb.Append(General.TITLE);
                 PerformInvoke((p) => Text = sb.ToString());
             }
         }
@@ -229,7 +228,7 @@ namespace MidiPlayer.Forms
                     TrackProgressBar.Value = (int)Math.Min(Player.Position.TotalMilliseconds, Player.Duration.TotalMilliseconds);
                 });
             }
-            catch (System.ObjectDisposedException)
+            catch (ObjectDisposedException)
             {
                 // nothing!
             }
@@ -285,7 +284,7 @@ namespace MidiPlayer.Forms
         {
             if (Player.Playlist.Count < 1 || Player.SoundFonts.Count < 1)
             {
-                MessageBox.Show("Please make sure you loaded both a midi and a soundfont before trying to play.", "Midi Player");
+                MessageBox.Show("Please make sure you loaded both a midi and a soundfont before trying to play.", General.TITLE);
                 return;
             }
             if (Player.IsPlaying)
@@ -303,7 +302,7 @@ namespace MidiPlayer.Forms
         {
             int value = PlaybackSpeedSelector.Value;
             if (value < 1) value = 1;
-            Player.Frequency = Player.BaseFrequency * ((float)value / (float)PlaybackSpeedSelector.TickFrequency);
+            Player.Frequency = Player.BaseFrequency * ((float)value / PlaybackSpeedSelector.TickFrequency);
             PlaybackSpeedLabel.Text = Player.Frequency.ToString();
         }
 
@@ -321,7 +320,7 @@ namespace MidiPlayer.Forms
 
         private void VolumeSelector_Scroll(object sender, EventArgs e)
         {
-            Player.Volume = (float)VolumeSelector.Value / (float)VolumeSelector.Maximum;
+            Player.Volume = (float)VolumeSelector.Value / VolumeSelector.Maximum;
             VolumeLabel.Text = Player.Volume.ToString("0%");
         }
 
@@ -350,7 +349,7 @@ namespace MidiPlayer.Forms
         {
             if (ModifierKeys == Keys.Shift)
             {
-                MessageBox.Show("My sources say CTRL+T.", "Midi Player");
+                MessageBox.Show("My sources say CTRL+T.", General.TITLE);
                 return;
             }
             using (AboutWindow about = new AboutWindow())
@@ -420,16 +419,16 @@ namespace MidiPlayer.Forms
                     {
                         if (ex.Message.Contains("oggenc"))
                         {
-                            f.MissingExe("oggenc2.exe");
+                            f.MissingExe(General.OGG_ENCODER);
                             return;
                         }
                         if (ex.Message.Contains("lame"))
                         {
-                            f.MissingExe("lame.exe");
+                            f.MissingExe(General.MP3_ENCODER);
                             return;
                         }
                     }
-                    MessageBox.Show(ex.Message, "Midi Player");
+                    MessageBox.Show(ex.Message, General.TITLE);
                     return;
                 }
                 finally
@@ -448,7 +447,7 @@ namespace MidiPlayer.Forms
         {
             if(Player.Playlist.Count < 1 || Player.SoundFonts.Count < 1)
             {
-                MessageBox.Show("Load a Midi and Soundfont first.", "Midi Player");
+                MessageBox.Show("Load a Midi and Soundfont first.", General.TITLE);
                 return;
             }
 
@@ -466,45 +465,45 @@ namespace MidiPlayer.Forms
             switch (settings.Mode)
             {
                 case EncoderMode.Mp3:
-                    if (!File.Exists("lame.exe"))
+                    if (!File.Exists(General.MP3_ENCODER))
                     {
-                        MissingExe("lame.exe");
+                        MissingExe(General.MP3_ENCODER);
                         return;
                     }
                     break;
 
                 case EncoderMode.Ogg:
-                    if (!File.Exists("oggenc2.exe"))
+                    if (!File.Exists(General.OGG_ENCODER))
                     {
-                        MissingExe("oggenc2.exe");
+                        MissingExe(General.OGG_ENCODER);
                         return;
                     }
                     break;
             }
 
-            using (SaveFileDialog ofd = new SaveFileDialog())
+            using (SaveFileDialog dialog = new SaveFileDialog())
             {
-                ofd.Title = "Select a destination...";
+                dialog.Title = "Select a destination...";
                 switch (settings.Mode.Value)
                 {
                     case EncoderMode.Wav:
-                        ofd.Filter = "wav Audio|*.wav";
-                        ofd.DefaultExt = "wav";
+                        dialog.Filter = "wav Audio|*.wav";
+                        dialog.DefaultExt = "wav";
                         break;
                     case EncoderMode.Ogg:
-                        ofd.Filter = "ogg Audio|*.ogg";
-                        ofd.DefaultExt = "ogg";
+                        dialog.Filter = "ogg Audio|*.ogg";
+                        dialog.DefaultExt = "ogg";
                         break;
                     case EncoderMode.Mp3:
-                        ofd.Filter = "mp3 Audio|*.mp3";
-                        ofd.DefaultExt = "mp3";
+                        dialog.Filter = "mp3 Audio|*.mp3";
+                        dialog.DefaultExt = "mp3";
                         break;
                 }
 
-                if (ofd.ShowDialog() != DialogResult.OK)
+                if (dialog.ShowDialog() != DialogResult.OK)
                     return;
 
-                settings.Filename = ofd.FileName;
+                settings.Filename = dialog.FileName;
             }
 
 
@@ -517,17 +516,17 @@ namespace MidiPlayer.Forms
             string link = string.Empty;
             switch(filename)
             {
-                case @"oggenc2.exe":
-                    link = @"http://www.rarewares.org/ogg-oggenc.php";
+                case General.OGG_ENCODER:
+                    link = Urls.OGG_ENCODER_DL_PAGE;
                     break;
-                case @"lame.exe":
-                    link = @"http://www.rarewares.org/mp3-lame-bundle.php";
+                case General.MP3_ENCODER:
+                    link = Urls.MP3_ENCODER_DL_PAGE;
                     break;
                 default:
                     return;
             }
 
-            if (!string.IsNullOrEmpty(link) && MessageBox.Show(string.Format("{0} is missing\r\nDo you want to open a browser window to download the missing file?", filename), "Midi Player", MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
+            if (!string.IsNullOrEmpty(link) && MessageBox.Show(string.Format("{0} is missing\r\nDo you want to open a browser window to download the missing file?", filename), General.TITLE, MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 Process.Start(link);
             }

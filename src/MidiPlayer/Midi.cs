@@ -134,7 +134,7 @@ namespace MidiPlayer
                     encoder = new EncoderWAV(newStream);
                     break;
                 case EncoderMode.Mp3:
-                    if (!File.Exists("lame.exe")) { Bass.BASS_StreamFree(newStream); throw new EncoderException("lame.exe is required for exporting as MP3."); }
+                    if (!File.Exists(General.MP3_ENCODER)) { Bass.BASS_StreamFree(newStream); throw new EncoderException("lame.exe is required for exporting as MP3."); }
                     encoder = new EncoderLAME(newStream)
                     {
                         LAME_UseVBR = true,
@@ -142,7 +142,7 @@ namespace MidiPlayer
                     };
                     break;
                 case EncoderMode.Ogg:
-                    if (!File.Exists("oggenc2.exe")) { Bass.BASS_StreamFree(newStream); throw new EncoderException("oggenc2.exe is required for exporting as OGG."); }
+                    if (!File.Exists(General.OGG_ENCODER)) { Bass.BASS_StreamFree(newStream); throw new EncoderException("oggenc2.exe is required for exporting as OGG."); }
                     encoder = new EncoderOGG(newStream)
                     {
                         OGG_UseQualityMode = true,
