@@ -177,9 +177,8 @@ namespace MidiPlayer
                 if (!Config.Contains(CONFIG_PLAYER_MIDI_LIST, strindex))
                     break;
                 var path = Config.Get<string>(CONFIG_PLAYER_MIDI_LIST, strindex);
-                var exists = System.IO.File.Exists(path);
 
-                if (exists)
+                if (System.IO.File.Exists(path))
                     AddMidi(new Midi(path));
                 index++;
             }
@@ -187,26 +186,25 @@ namespace MidiPlayer
             ClearSoundFonts();
             
             /* LOAD SOUNDFONTS */
-            int index2 = 0;
+            int fontIndex = 0;
             while (true)
             {
-                var strindex = string.Format(CONFIG_PLAYER_SF2_INDEX, index2);
+                var strindex = string.Format(CONFIG_PLAYER_SF2_INDEX, fontIndex);
                 if (!Config.Contains(CONFIG_PLAYER_SF2_LIST, strindex))
                     break;
                 
                 var split = Config.Get<string>(CONFIG_PLAYER_SF2_LIST, strindex).Split('|');
                 if (split.Length == 3)
                 {
-                    var t = 0;
-                    if (!int.TryParse(split[1], out t)) t = 0;
-                    var p = 0;
-                    if (!int.TryParse(split[2], out p)) p = -1;
-                    if (p < -1 || p > 65535) p = -1;
-                    var exists = System.IO.File.Exists(split[0]);
-                    if (exists)
-                        AddSoundFont(new SoundFont(split[0]) { Bank = t, Preset = p });
+                    var bank = 0;
+                    if (!int.TryParse(split[1], out bank)) bank = 0;
+                    var preset = 0;
+                    if (!int.TryParse(split[2], out preset)) preset = -1;
+                    if (preset < -1 || preset > 65535) preset = -1;
+                    if (System.IO.File.Exists(split[0]))
+                        AddSoundFont(new SoundFont(split[0]) { Bank = bank, Preset = preset });
                 }
-                index2++;
+                fontIndex++;
             }
         }
 

@@ -18,7 +18,6 @@ namespace Index.Configuration
 			Name = filename;
 			if (File.Exists(Name)) Load();
 			else Save();
-			return;
 		}
 
 		public bool Contains(string section)
@@ -149,7 +148,7 @@ namespace Index.Configuration
 
 			foreach (string curline in lines)
 			{
-				string line = curline.Trim(new char[] { (char)0x0D, (char)0x0A }).Trim();
+				string line = curline.Trim(new char[] { '\r', '\n' }).Trim();
 				if ((line.Length <= 0) || (line.StartsWith("#")) || (line.StartsWith(";")) || (line.StartsWith("//"))) continue;
 
 				if ((line.StartsWith("[")) && (line.EndsWith("]")))
