@@ -8,7 +8,7 @@ namespace midiplayer
     internal class Program
     {
         internal static System.Drawing.Icon アプリアイコン;
-        internal static string アプリ名 = $"MIDIプレーヤー";
+        internal static string アプリ名 = "MIDIプレーヤー";
         static Mutex ミューテックス = null;
         internal static bool 起動中 = true;
         /// <summary>
@@ -39,11 +39,11 @@ namespace midiplayer
             {
                 if (引数list.Length > 0)
                 {
-                    Form1.パイプクライアントクラス ("midiplayerPipe", 引数list).Wait ();
+                    Form1.パイプクライアント送信 ("midiplayerPipe", 引数list).Wait ();
                 }
                 else
                 {
-                    MessageBox.Show ($"二重起動はできません。", アプリ名, MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+                    MessageBox.Show ("二重起動はできません。", アプリ名, MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
                 }
             }
         }

@@ -337,7 +337,7 @@ namespace midiplayer
 
                 // フォーム参照格納
                 form1 = this;
-                パイプサーバークラス("midiplayerPipe");
+                パイプサーバー起動("midiplayerPipe");
             }
             catch { }
         }
@@ -467,7 +467,7 @@ namespace midiplayer
                 保存音量楽器情報listへの追加();
 
                 //もし再生中なら停止する
-                if ((string?)再生button.Text == "停止")
+                if (再生button.Text == "停止")
                 {
                     再生button_Click(null, null);
                 }
@@ -656,7 +656,7 @@ namespace midiplayer
                                 }
                             }
                         }
-                        foreach (Sanford.Multimedia.Midi.MidiEvent midiEvent in track.Iterator())
+                        foreach (var midiEvent in track.Iterator())
                         {
                             //チャンネルメッセージの場合
                             if (midiEvent.MidiMessage.MessageType == MessageType.Channel)
@@ -960,7 +960,7 @@ namespace midiplayer
                 シークbar.Value = 0;
 
                 //再生/停止
-                if ((string?)再生button.Text == "再生")
+                if (再生button.Text == "再生")
                 {
                     //シークタイマの開始
                     シークtimer.Start();
@@ -982,9 +982,9 @@ namespace midiplayer
                 }
 
                 // 再生中以外はシークbarを無効化
-                シークbar.Enabled = ((string?)再生button.Text == "停止");
+                シークbar.Enabled = (再生button.Text == "停止");
                 //再生中以外はPauseボタンを無効化
-                一時停止button.Enabled = ((string?)再生button.Text == "停止");
+                一時停止button.Enabled = (再生button.Text == "停止");
                 //再生開始時に一時停止だった場合でも「一時停止」ボタンの状態を再生中に戻す
                 一時停止button.Text = "一時停止";
             }
@@ -998,7 +998,7 @@ namespace midiplayer
         {
             try
             {
-                if ((string?)一時停止button.Text == "一時停止")
+                if (一時停止button.Text == "一時停止")
                 {
                     //シークタイマの停止
                     シークtimer.Stop();
@@ -1274,27 +1274,26 @@ namespace midiplayer
                 }
                 平均音量変更中 = true;
                 //調整用全トラック音量barの値記録用（パネルコントロール参照使用の場合そのタイミングで音量が未更新になるので、調整用の値リストに記録しておいて反映する）
-                List<トラック音量bar値> ろっく変更用トラック音量bar値list = [];
+                List<トラック音量bar値> 調整前トラック音量bar値list = [];
                 foreach (Control control in パネル.Controls)
                 {
                     if (control is TrackBar trackBar)
                     {
                         if (trackBar.Name != "平均音量bar")//Designerで作っているので除外
                         {
-                            TrackBar trackBar2 = (TrackBar)control;
-                            if (trackBar2.Tag != null)
+                            if (trackBar.Tag != null)
                             {
-                                ろっく変更用トラック音量bar値list.Add(new トラック音量bar値()
+                                調整前トラック音量bar値list.Add(new トラック音量bar値()
                                 {
-                                    トラックidx = (int)trackBar2.Tag,
-                                    音量 = trackBar2.Value
+                                    トラックidx = (int)trackBar.Tag,
+                                    音量 = trackBar.Value
                                 });
                             }
                         }
                     }
                 }
                 //値の調整
-                List<トラック音量bar値> トラック音量bar調整値list = 平均値の増減(ろっく変更用トラック音量bar値list, 平均音量bar.Value - 直前の平均音量);
+                List<トラック音量bar値> トラック音量bar調整値list = 平均値の増減(調整前トラック音量bar値list, 平均音量bar.Value - 直前の平均音量);
                 //最大最小の場合のトラック音量barの値
                 void 最大最小の場合の調整(int averageValue)
                 {
@@ -1307,7 +1306,7 @@ namespace midiplayer
                                 if (control.Tag is int 音量楽器情報idx)
                                 {
                                     //もし調整値リストがあったら
-                                    if (トラック音量bar調整値list.FirstOrDefault(aq => aq.トラックidx == 音量楽器情報idx) != null)
+                                    if (トラック音量bar調整値list.FirstOrDefault(値 => 値.トラックidx == 音量楽器情報idx) != null)
                                     {
                                         trackBar.Value = averageValue;
                                         音量楽器情報list[音量楽器情報idx].音量 = averageValue;
@@ -1324,14 +1323,13 @@ namespace midiplayer
                     {
                         if (trackBar.Name != "平均音量bar")//Designerで作っているので除外
                         {
-                            TrackBar trackBar2 = (TrackBar)control;
-                            if (trackBar2.Tag != null)
+                            if (trackBar.Tag != null)
                             {
                                 foreach (トラック音量bar値 trackVolumeBarValue in トラック音量bar調整値list)
                                 {
-                                    if (trackVolumeBarValue.トラックidx == (int)trackBar2.Tag)
+                                    if (trackVolumeBarValue.トラックidx == (int)trackBar.Tag)
                                     {
-                                        trackBar2.Value = trackVolumeBarValue.音量;
+                                        trackBar.Value = trackVolumeBarValue.音量;
                                         音量楽器情報list[trackVolumeBarValue.トラックidx].音量 = trackVolumeBarValue.音量;
                                         break;
                                     }
@@ -1344,8 +1342,7 @@ namespace midiplayer
                 if (平均音量bar.Value == 0 || 平均音量bar.Value == 127)
                 {
                     //最大最小の場合のトラック音量barの値
-                    int averageValue = 平均音量bar.Value;
-                    最大最小の場合の調整(averageValue);
+                    最大最小の場合の調整(平均音量bar.Value);
                 }
 
                 //フラグをONにしてボタンをEnabledにする。
@@ -1397,7 +1394,7 @@ namespace midiplayer
         {
             try
             {
-                String? ディレクトリ = Path.GetDirectoryName(Iniファイルのパス);
+                string? ディレクトリ = Path.GetDirectoryName(Iniファイルのパス);
                 if (ディレクトリ != null && !Directory.Exists(ディレクトリ))
                 {
                     // フォルダ作成
@@ -1664,9 +1661,8 @@ namespace midiplayer
                 if (チャンネル有効トラック辞書.TryGetValue(e.Message.MidiChannel, out int ch)
                     && ch < ピアノlist.Count)
                 {
-                    int tr = -1;
                     //対応するチャンネルトラックが調べられて
-                    if (チャンネルトラック辞書.TryGetValue(e.Message.MidiChannel, out tr)
+                    if (チャンネルトラック辞書.TryGetValue(e.Message.MidiChannel, out int tr)
                         && 0 <= tr && tr < 音量楽器情報list.Length)
                     {
                         //そのトラック音量が正であるならば、
@@ -1750,10 +1746,10 @@ namespace midiplayer
         }
 
         /// <summary>
-        /// パイプサーバークラス
+        /// パイプサーバー起動
         /// </summary>
         /// <param name="パイプ名">パイプ名</param>
-        internal static void パイプサーバークラス(string パイプ名)
+        internal static void パイプサーバー起動(string パイプ名)
         {
             Task.Run(new Action(() =>
             {
@@ -1809,11 +1805,11 @@ namespace midiplayer
         }
 
         /// <summary>
-        /// パイプクライアントクラス
+        /// パイプクライアント送信
         /// </summary>
         /// <param name="パイプ名">パイプ名</param>
         /// <param name="引数"></param>
-        internal static Task パイプクライアントクラス(string パイプ名, string[] 引数)
+        internal static Task パイプクライアント送信(string パイプ名, string[] 引数)
         {
             Task task = Task.Run(new Action(() =>
             {
@@ -1841,8 +1837,7 @@ namespace midiplayer
                         {
                             outStr += 引数[i] + ";;;";
                         }
-                        string outStr2 = outStr.Substring(0, outStr.Length - 3);
-                        outStr = outStr2;
+                        outStr = outStr.Substring(0, outStr.Length - 3);
                         pipeStream.WriteString(outStr);
                     }
                 }
@@ -1868,9 +1863,7 @@ namespace midiplayer
 
             internal string ReadString()
             {
-                int len = 0;
-
-                len = ioStream.ReadByte() * 256;
+                int len = ioStream.ReadByte() * 256;
                 len += ioStream.ReadByte();
                 if (0 < len)
                 {
@@ -1895,7 +1888,7 @@ namespace midiplayer
                 int len = outBuffer.Length;
                 if (len > UInt16.MaxValue)
                 {
-                    len = (int)UInt16.MaxValue;
+                    len = UInt16.MaxValue;
                 }
 
                 ioStream.WriteByte((byte)(len / 256));
